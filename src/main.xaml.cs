@@ -648,7 +648,10 @@ namespace AtasciiView {
                 Smooth.IsChecked = false;
                 Extra.IsChecked = false;
                 International.IsChecked = false;
-                if (bitmaps.custom == null) Custom.IsChecked = false;
+                if (bitmaps.custom == null) {
+                    Custom.IsChecked = false;
+                    Bitmap.IsChecked = true;
+                }
                 else Custom.IsChecked = true;
             }
             if (control.font == 5) {
