@@ -53,7 +53,7 @@ namespace RecentFileList {
 
             int at = menu.Items.IndexOf(this);
             foreach (string file in files) {
-                MenuItem item = new MenuItem { Header = "_" + (items.Count + 1) + " " + file };
+                MenuItem item = new MenuItem { Header = "_" + (items.Count + 1) + " " + file.Replace("_", "__") };
                 item.Click += (o, e) => {
                     if (MenuClick != null) MenuClick(this, new MenuClickEventArgs(file));
                 };
