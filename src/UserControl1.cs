@@ -142,7 +142,8 @@ namespace AtasciiView.Controls {
         }
 
         public int getNumberOfPages() {
-            return Math.Max(1, (lines.Count + linesPerPage() - 1) / linesPerPage());
+            int count = linesPerPage();
+            return Math.Max(1, (lines.Count + count - 1) / count);
         }
 
         /// <summary>
