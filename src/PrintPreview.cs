@@ -35,6 +35,7 @@ namespace AtasciiView
         protected FixedDocumentSequence docSeq;
         protected DocumentViewer previewWindow;
         protected XpsDocument xpsDocument;
+        protected string tempFilename;
 
         DispatcherTimer dispatcherTimer = null;
         DispatcherTimer dispatcherTimer2 = null;
@@ -108,11 +109,11 @@ namespace AtasciiView
                 // sets it again when its lines are ready.
                 currentprintcontrol.addedlinestoprint= false;
                 // The timer is paused while a page is added and the next one started, then
-                // restarted.
+                // restarted until every page is in the document.
                 dispatcherTimer2.Stop();
                 donelinestoprint();
                 allpages();
-                dispatcherTimer2.Start();
+                if (!gotdocument) dispatcherTimer2.Start();
             }
         }
 
@@ -151,7 +152,7 @@ namespace AtasciiView
 
             DocumentPaginator paginator = document.DocumentPaginator;
 
-            string tempFilename = Path.GetTempFileName();
+            tempFilename = Path.GetTempFileName();
             // GetTempFileName creates an empty file; it is deleted so XpsDocument can create the
             // package under that name.
             File.Delete(tempFilename);
@@ -188,10 +189,13 @@ namespace AtasciiView
             Window window = new Window();
             window.Content = previewWindow;
             window.Title = "Print Preview";            
-            // ShowDialog blocks until the preview window closes, so step only advances to 4
-            // afterwards and no step runs again.
+            // The step timer keeps ticking inside ShowDialog's loop, so it is stopped first and no
+            // step runs again; the package and its file are released once the window closes.
+            dispatcherTimer.Stop();
             window.ShowDialog();
             step++;
+            xpsDocument.Close();
+            File.Delete(tempFilename);
         }
 
         ~PrintPreview()

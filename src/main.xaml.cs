@@ -334,7 +334,8 @@ namespace AtasciiView {
                 try {
                     printDialog1.PrintDocument(document.DocumentPaginator, c.Filename);
                 }
-                catch (PrintQueueException) {
+                catch (PrintQueueException ex) {
+                    MessageBox.Show(ex.Message, "Printing...");
                 }
             }
         }
@@ -412,7 +413,8 @@ namespace AtasciiView {
             try {
                 text = File.ReadAllBytes(filename);
             }
-            catch {
+            catch (Exception ex) {
+                MessageBox.Show(ex.Message, "Opening...");
                 return;
             }
 
@@ -1079,37 +1081,40 @@ namespace AtasciiView {
 
                 byte[] text = control.Contents;
                 byte[] temp = new byte[1];
-                for (int i = 0; i < text.Length; i++) {
-                    bool convert = false;
-                    byte p = text[i];
+                try {
+                    for (int i = 0; i < text.Length; i++) {
+                        bool convert = false;
+                        byte p = text[i];
 
-                    // A line end is 0x9B for ATASCII sources and CR or LF for ASCII sources; a CR
-                    // immediately followed by LF is consumed as one line end, so "A\r\nB" writes a
-                    // single line feed.
-                    if ((control.isAtascii && p == 0x9b) || (!control.isAtascii && (p == 0x0D || p == 0x0A))) {
-                        convert = true;
-                        if (i < text.Length - 1) {
-                            byte n = text[i + 1];
-                            if (!control.isAtascii && p == 0x0D && n == 0x0A) i++;
+                        // A line end is 0x9B for ATASCII sources and CR or LF for ASCII sources; a CR
+                        // immediately followed by LF is consumed as one line end, so "A\r\nB" writes a
+                        // single line feed.
+                        if ((control.isAtascii && p == 0x9b) || (!control.isAtascii && (p == 0x0D || p == 0x0A))) {
+                            convert = true;
+                            if (i < text.Length - 1) {
+                                byte n = text[i + 1];
+                                if (!control.isAtascii && p == 0x0D && n == 0x0A) i++;
+                            }
                         }
+                        // When converting between encodings, byte 0x7F and tab 0x09 are swapped; when
+                        // the encoding stays the same, bytes other than line ends are copied
+                        // unchanged.
+                        if (!convert) {
+                            if (control.isAtascii && !IsAtascii)
+                                if (p == 0x7F) p = 0x09;
+                            if (!control.isAtascii && IsAtascii)
+                                if (p == 0x09) p = 0x7f;
+                            temp[0] = p;
+                            fs.Write(temp, 0, 1);
+                        }
+                        else
+                            fs.Write(linefeed, 0, linefeed.Length);
                     }
-                    // When converting between encodings, byte 0x7F and tab 0x09 are swapped; when
-                    // the encoding stays the same, bytes other than line ends are copied
-                    // unchanged.
-                    if (!convert) {
-                        if (control.isAtascii && !IsAtascii)
-                            if (p == 0x7F) p = 0x09;
-                        if (!control.isAtascii && IsAtascii)
-                            if (p == 0x09) p = 0x7f;
-                        temp[0] = p;
-                        fs.Write(temp, 0, 1);
-                    }
-                    else
-                        fs.Write(linefeed, 0, linefeed.Length);
                 }
-                // The stream is only closed on a normal finish; an exception from Write leaves it
-                // open.
-                fs.Close();
+                finally {
+                    // Closed even when a write fails, so the file is not left open.
+                    fs.Close();
+                }
             }
         }
 
@@ -1124,13 +1129,14 @@ namespace AtasciiView {
 
                 foreach (string file in files) {
                     string ext = Path.GetExtension(file).ToLower();
-                    // Files past the 256th image are ignored, so the arrays cannot overflow; the
-                    // count check below then decides whether the folder is usable.
-                    if (count < 256) {
-                        if (ext.Equals(".gif") || ext.Equals(".bmp") || ext.Equals(".png") || ext.Equals(".jpg") | ext.Equals(".jpeg")) {
+                    // Images past the 256th are counted but not kept, so the arrays cannot overflow;
+                    // the count check below then decides whether the folder is usable.
+                    if (ext.Equals(".gif") || ext.Equals(".bmp") || ext.Equals(".png") || ext.Equals(".jpg") | ext.Equals(".jpeg")) {
+                        if (count < 256) {
                             pathnames[count] = file;
-                            filenames[count++] = Path.GetFileNameWithoutExtension(file);
+                            filenames[count] = Path.GetFileNameWithoutExtension(file);
                         }
+                        count++;
                     }
                 }
 
@@ -1207,8 +1213,9 @@ namespace AtasciiView {
             Console.WriteLine(custompath);
 
             LoadCustom(true);
-            custom_type = 4;
-            defaults.customtype = 4;
+            // A folder that fails to load leaves the custom font, if any, as the custom choice.
+            custom_type = bitmaps.custom != null ? 4 : 5;
+            defaults.customtype = custom_type;
             Custom_Click(sender, e);
             defaults.custompath = custompath;
         }
