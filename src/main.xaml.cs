@@ -1075,7 +1075,8 @@ namespace AtasciiView {
                 try {
                     fs = new FileStream(filename, FileMode.Create);
                 }
-                catch {
+                catch (Exception ex) {
+                    MessageBox.Show(ex.Message, "Saving...");
                     return;
                 }
 
