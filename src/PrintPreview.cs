@@ -128,7 +128,6 @@ namespace AtasciiView
         public void Run()
         {
             PrintDialog printDialog = new PrintDialog();
-            Size printPageSize = new Size(printDialog.PrintableAreaWidth, printDialog.PrintableAreaHeight);
             getDocument(printDialog, control);
             Steps();                
         }

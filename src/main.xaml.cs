@@ -283,7 +283,7 @@ namespace AtasciiView {
         private void previous_Click(object sender, RoutedEventArgs e) {
             preview_page--;
             if (preview_page < 1) preview_page = 1;
-            Controls.UserControl1 control = getPreview();
+            getPreview();
         }
 
         /// <summary>
@@ -293,22 +293,22 @@ namespace AtasciiView {
             preview_page++;
             if (preview_page > preview_page_count) preview_page = preview_page_count;
             else {
-                Controls.UserControl1 control = getPreview();
+                getPreview();
             }
         }
 
         private void zoomin_Click(object sender, RoutedEventArgs e) {
-            scale += 0.25f;
-            Controls.UserControl1 control = getPreview();
+            scale += 0.25;
+            getPreview();
         }
 
         /// <summary>
         /// Scale never drops below 25%; zoom in has no upper limit.
         /// </summary>
         private void zoomout_Click(object sender, RoutedEventArgs e) {
-            scale -= 0.25f;
+            scale -= 0.25;
             if (scale < 0.25) scale = 0.25;
-            Controls.UserControl1 control = getPreview();
+            getPreview();
         }
 
         /// <summary>
@@ -1132,7 +1132,7 @@ namespace AtasciiView {
                     string ext = Path.GetExtension(file).ToLower();
                     // Images past the 256th are counted but not kept, so the arrays cannot overflow;
                     // the count check below then decides whether the folder is usable.
-                    if (ext.Equals(".gif") || ext.Equals(".bmp") || ext.Equals(".png") || ext.Equals(".jpg") | ext.Equals(".jpeg")) {
+                    if (ext.Equals(".gif") || ext.Equals(".bmp") || ext.Equals(".png") || ext.Equals(".jpg") || ext.Equals(".jpeg")) {
                         if (count < 256) {
                             pathnames[count] = file;
                             filenames[count] = Path.GetFileNameWithoutExtension(file);
@@ -1165,7 +1165,7 @@ namespace AtasciiView {
                         // Each step of this loop compares the i-th character of one name with the
                         // previous name's; a name shorter than i+1 characters makes the index
                         // throw, which the catch below turns into "no custom set".
-                        cc = filenames[count].ToCharArray()[i];
+                        cc = filenames[count][i];
                         if (count > 0)
                             if (c != cc) found = true;
                     }
