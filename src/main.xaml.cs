@@ -68,10 +68,10 @@ namespace AtasciiView {
             bitmaps.international = new BitmapImage[256];
 
             for (int c = 0; c < 256; c++) {
-                Uri uri = new Uri("pack://application:,,,/Characters/char" + (c.ToString("D3")) + ".gif");
-                Uri uri2 = new Uri("pack://application:,,,/CharactersI/char" + (c.ToString("D3")) + ".gif");
-                bitmaps.standard[c] = new BitmapImage(uri);
-                bitmaps.international[c] = new BitmapImage(uri2);
+                Uri standardUri = new Uri("pack://application:,,,/Characters/char" + (c.ToString("D3")) + ".gif");
+                Uri internationalUri = new Uri("pack://application:,,,/CharactersI/char" + (c.ToString("D3")) + ".gif");
+                bitmaps.standard[c] = new BitmapImage(standardUri);
+                bitmaps.international[c] = new BitmapImage(internationalUri);
             }
         }
 
@@ -95,7 +95,7 @@ namespace AtasciiView {
         /// page set to its index; the first copy also reports the page count, so at least one page
         /// is always produced.
         /// </summary>
-        private FixedDocument getDocument(System.Windows.Controls.PrintDialog printDialog, Controls.UserControl1 control) {
+        private FixedDocument getDocument(PrintDialog printDialog, Controls.UserControl1 control) {
             Size pageSize = new Size(printDialog.PrintableAreaWidth, printDialog.PrintableAreaHeight);
             FixedDocument fixedDocument = new FixedDocument();
 
@@ -107,17 +107,17 @@ namespace AtasciiView {
             fixedPage.Height = fixedDocument.DocumentPaginator.PageSize.Height;
 
             // Create a control and add it to the page
-            Controls.UserControl1 control3 = new Controls.UserControl1(control, pageSize, 1.0) {
+            Controls.UserControl1 firstControl = new Controls.UserControl1(control, pageSize, 1.0) {
                  custom_font = defaults.customfont,
                  custom_font_bold = defaults.customfont_bold,
                  custom_font_italic = defaults.customfont_italic,
             };
-            int n =control3.getNumberOfPages();
+            int n =firstControl.getNumberOfPages();
             Console.WriteLine(n.ToString() + " pages to print");
 
-            control3.AddLinesToPrint();
+            firstControl.AddLinesToPrint();
 
-            fixedPage.Children.Add(control3);
+            fixedPage.Children.Add(firstControl);
             PageContent pageContent = new PageContent();
             ((IAddChild)pageContent).AddChild(fixedPage);
             fixedDocument.Pages.Add(pageContent);
@@ -128,15 +128,15 @@ namespace AtasciiView {
                 fixedPage2.Width = fixedDocument.DocumentPaginator.PageSize.Width;
                 fixedPage2.Height = fixedDocument.DocumentPaginator.PageSize.Height;
 
-                Controls.UserControl1 control5 = new Controls.UserControl1(control, pageSize, 1.0) {
+                Controls.UserControl1 pageControl = new Controls.UserControl1(control, pageSize, 1.0) {
                      custom_font = defaults.customfont,
                      custom_font_bold = defaults.customfont_bold,
                      custom_font_italic = defaults.customfont_italic,
                 };
-                control5.page = i;
-                control5.AddLinesToPrint();
+                pageControl.page = i;
+                pageControl.AddLinesToPrint();
 
-                fixedPage2.Children.Add(control5);
+                fixedPage2.Children.Add(pageControl);
                 PageContent pageContent2 = new PageContent();
                 ((IAddChild)pageContent2).AddChild(fixedPage2);
                 fixedDocument.Pages.Add(pageContent2);
@@ -195,7 +195,7 @@ namespace AtasciiView {
             printDialog1 = new PrintDialog();
             Controls.UserControl1 c = (Controls.UserControl1)((ScrollViewer)child.Content).Content;
 
-            Controls.UserControl1 c3 = new Controls.UserControl1(c, new Size(printDialog1.PrintableAreaWidth, printDialog1.PrintableAreaHeight) , 1.0) {
+            Controls.UserControl1 previewControl = new Controls.UserControl1(c, new Size(printDialog1.PrintableAreaWidth, printDialog1.PrintableAreaHeight) , 1.0) {
                  custom_font = defaults.customfont,
                  custom_font_bold = defaults.customfont_bold,
                  custom_font_italic = defaults.customfont_italic,
@@ -209,14 +209,14 @@ namespace AtasciiView {
                 Background = Brushes.White,
             };
 
-            c3.VerticalAlignment = VerticalAlignment.Top;
-            c3.AddLinesToPrint();
+            previewControl.VerticalAlignment = VerticalAlignment.Top;
+            previewControl.AddLinesToPrint();
 
-            preview_page_count = c3.getNumberOfPages();
+            preview_page_count = previewControl.getNumberOfPages();
             preview_page = 1;
 
-            c3.page = 0;
-            c3.preview = true;
+            previewControl.page = 0;
+            previewControl.preview = true;
 
             preview_window = new Window();
             Grid grid = new Grid {
@@ -232,27 +232,27 @@ namespace AtasciiView {
 
             FontFamily font = new FontFamily(new Uri("pack://application:,,,/Fonts/"), "./#Genericons");
 
-            Button btn1 = new Button() { Content = "\uF459", Height = 50, FontFamily = font, FontSize = 32, ToolTip = "Previous Page" };
-            Button btn2 = new Button() { Content = "\uF458", Height = 50, FontFamily = font, FontSize = 32, ToolTip = "Next Page" };
-            Button btn3 = new Button() { Content = "\uF402", Height = 50, FontFamily = font, FontSize = 32, ToolTip = "Zoom In" };
-            Button btn4 = new Button() { Content = "\uF401", Height = 50, FontFamily = font, FontSize = 32, ToolTip = "Zoom Out" };
-            Button btn5 = new Button() { Content = "\uF469", Height = 50, FontFamily = font, FontSize = 32, ToolTip = "Print" };
+            Button previousButton = new Button() { Content = "\uF459", Height = 50, FontFamily = font, FontSize = 32, ToolTip = "Previous Page" };
+            Button nextButton = new Button() { Content = "\uF458", Height = 50, FontFamily = font, FontSize = 32, ToolTip = "Next Page" };
+            Button zoomInButton = new Button() { Content = "\uF402", Height = 50, FontFamily = font, FontSize = 32, ToolTip = "Zoom In" };
+            Button zoomOutButton = new Button() { Content = "\uF401", Height = 50, FontFamily = font, FontSize = 32, ToolTip = "Zoom Out" };
+            Button printButton = new Button() { Content = "\uF469", Height = 50, FontFamily = font, FontSize = 32, ToolTip = "Print" };
 
-            btn1.Click += new RoutedEventHandler(previous_Click);
-            btn2.Click += new RoutedEventHandler(next_Click);
-            btn3.Click += new RoutedEventHandler(zoomin_Click);
-            btn4.Click += new RoutedEventHandler(zoomout_Click);
-            btn5.Click += new RoutedEventHandler(preview_print_Click);
+            previousButton.Click += new RoutedEventHandler(previous_Click);
+            nextButton.Click += new RoutedEventHandler(next_Click);
+            zoomInButton.Click += new RoutedEventHandler(zoomin_Click);
+            zoomOutButton.Click += new RoutedEventHandler(zoomout_Click);
+            printButton.Click += new RoutedEventHandler(preview_print_Click);
 
-            toolBar.Items.Add(btn1);
-            toolBar.Items.Add(btn2);
-            toolBar.Items.Add(btn3);
-            toolBar.Items.Add(btn4);
-            toolBar.Items.Add(btn5);
+            toolBar.Items.Add(previousButton);
+            toolBar.Items.Add(nextButton);
+            toolBar.Items.Add(zoomInButton);
+            toolBar.Items.Add(zoomOutButton);
+            toolBar.Items.Add(printButton);
 
             grid.Children.Add(toolBar);
 
-            canvas.Children.Add(c3);
+            canvas.Children.Add(previewControl);
 
             scv = new ScrollViewer {
                 Content = canvas,
@@ -326,13 +326,13 @@ namespace AtasciiView {
 
             Controls.UserControl1 c = (Controls.UserControl1)((ScrollViewer)child.Content).Content;
 
-            PrintDialog printDialog1 = new PrintDialog();
-            printDialog1.UserPageRangeEnabled = false;
+            PrintDialog printDialog = new PrintDialog();
+            printDialog.UserPageRangeEnabled = false;
 
-            if (printDialog1.ShowDialog() == true) {
-                FixedDocument document = getDocument(printDialog1, c);
+            if (printDialog.ShowDialog() == true) {
+                FixedDocument document = getDocument(printDialog, c);
                 try {
-                    printDialog1.PrintDocument(document.DocumentPaginator, c.Filename);
+                    printDialog.PrintDocument(document.DocumentPaginator, c.Filename);
                 }
                 catch (PrintQueueException ex) {
                     MessageBox.Show(ex.Message, "Printing...");
@@ -342,20 +342,20 @@ namespace AtasciiView {
 
         private void Character_Map_Click(object sender, RoutedEventArgs e) {
             StackPanel stackPanel = new StackPanel();
-            FontFamily Msc = new FontFamily(new Uri("pack://application:,,,/Fonts/"), "./#Atari Classic Smooth");
-            Console.WriteLine(Msc);
-            Typeface Tmsc = new Typeface(Msc, FontStyles.Normal, FontWeights.Normal, FontStretches.Normal);
+            FontFamily smoothFamily = new FontFamily(new Uri("pack://application:,,,/Fonts/"), "./#Atari Classic Smooth");
+            Console.WriteLine(smoothFamily);
+            Typeface smoothTypeface = new Typeface(smoothFamily, FontStyles.Normal, FontWeights.Normal, FontStretches.Normal);
 
             GlyphTypeface glyphFont;
-            Tmsc.TryGetGlyphTypeface(out glyphFont);
+            smoothTypeface.TryGetGlyphTypeface(out glyphFont);
 
             int c;
             // for all characters of the basic multilingual plane
             for (c = 0; c < 0x10000; c++) {
                 // see if the typeface has the glyph
-                ushort Ca;
-                if (glyphFont.CharacterToGlyphMap.TryGetValue(c, out Ca))
-                    stackPanel.Children.Add(new Controls.UserControl3((char)c, Tmsc));
+                ushort glyphIndex;
+                if (glyphFont.CharacterToGlyphMap.TryGetValue(c, out glyphIndex))
+                    stackPanel.Children.Add(new Controls.UserControl3((char)c, smoothTypeface));
             }
 
             Window window = new Window();
@@ -390,20 +390,20 @@ namespace AtasciiView {
         /// </summary>
         protected int guessType(byte[] text) {
             int size = text.Length;
-            int c = 0;
-            int a = 0;
-            int d = 0;
+            int lineEnds = 0;
+            int atasciiLineEnds = 0;
+            int linefeeds = 0;
             for (int i = 0; i < size; i++) {
                 byte b = text[i];
-                if (b == 0x0A || b == 0x0D) c++;
-                if (b == 0x0A) d++;
-                if (b == 155) a++;
+                if (b == 0x0A || b == 0x0D) lineEnds++;
+                if (b == 0x0A) linefeeds++;
+                if (b == 155) atasciiLineEnds++;
             }
 
-            if(a > c) return 1;
-            // c counts CR plus LF, d counts LF alone, so c >= d only fails if d is negative; in
+            if(atasciiLineEnds > lineEnds) return 1;
+            // lineEnds counts CR plus LF and linefeeds counts LF alone, so this test never fails; in
             // practice every non-ATASCII file returns 0 here.
-            if(c >= d) return 0;
+            if(lineEnds >= linefeeds) return 0;
             return 2;
         }
 
@@ -1158,16 +1158,16 @@ namespace AtasciiView {
                 int start = 0;
                 bool found = false;
                 for (int i = 0; i < max; i++) {
-                    char c;
-                    char cc = '\0';
+                    char previous;
+                    char current = '\0';
                     for (count = 0; count < 256; count++) {
-                        c = cc;
+                        previous = current;
                         // Each step of this loop compares the i-th character of one name with the
                         // previous name's; a name shorter than i+1 characters makes the index
                         // throw, which the catch below turns into "no custom set".
-                        cc = filenames[count][i];
+                        current = filenames[count][i];
                         if (count > 0)
-                            if (c != cc) found = true;
+                            if (previous != current) found = true;
                     }
                     if (found) {
                         start = i;
@@ -1182,16 +1182,16 @@ namespace AtasciiView {
                 List<string> keylist = new List<string>(dictionary.Keys);
                 keylist.Sort();
 
-                string[] pn = new string[256];
+                string[] sortedPathnames = new string[256];
 
                 for (count = 0; count < 256; count++) {
-                    pn[count] = dictionary[keylist[count]];
+                    sortedPathnames[count] = dictionary[keylist[count]];
                 }
 
                 bitmaps.custom = new BitmapImage[256];
                 count = 0;
                     
-                foreach(string p in pn) {
+                foreach(string p in sortedPathnames) {
                     bitmaps.custom[count++] = new BitmapImage(new Uri(p));
                 }
             }
