@@ -33,12 +33,12 @@ namespace AtasciiView
         protected Size pagesize;
 
         protected FixedDocumentSequence docSeq;
-        protected DocumentViewer previewWindow;
+        protected DocumentViewer documentViewer;
         protected XpsDocument xpsDocument;
         protected string tempFilename;
 
-        DispatcherTimer dispatcherTimer = null;
-        DispatcherTimer dispatcherTimer2 = null;
+        DispatcherTimer stepTimer = null;
+        DispatcherTimer layoutTimer = null;
             
         protected Stopwatch sw;
 
@@ -110,19 +110,19 @@ namespace AtasciiView
                 currentprintcontrol.addedlinestoprint= false;
                 // The timer is paused while a page is added and the next one started, then
                 // restarted until every page is in the document.
-                dispatcherTimer2.Stop();
+                layoutTimer.Stop();
                 donelinestoprint();
                 allpages();
-                if (!gotdocument) dispatcherTimer2.Start();
+                if (!gotdocument) layoutTimer.Start();
             }
         }
 
         private void KeepTrying()
         {
-            dispatcherTimer2 = new DispatcherTimer();
-            dispatcherTimer2.Tick += tryagain;
-            dispatcherTimer2.Interval = new TimeSpan(0,0,0,0,10);
-            dispatcherTimer2.Start();
+            layoutTimer = new DispatcherTimer();
+            layoutTimer.Tick += tryagain;
+            layoutTimer.Interval = new TimeSpan(0,0,0,0,10);
+            layoutTimer.Start();
         }
 
         public void Run()
@@ -177,20 +177,20 @@ namespace AtasciiView
         {
             if (docSeq == null) return;
             Console.WriteLine("@2 Creating document viewer... (" + sw.ElapsedMilliseconds + ")");
-            previewWindow = new DocumentViewer { Document = docSeq };
+            documentViewer = new DocumentViewer { Document = docSeq };
             step++;
         }
 
         protected void step3()
         {
-            if (previewWindow == null) return;
+            if (documentViewer == null) return;
             Console.WriteLine("@3 Opening preview window... (" + sw.ElapsedMilliseconds + ")");                      
             Window window = new Window();
-            window.Content = previewWindow;
+            window.Content = documentViewer;
             window.Title = "Print Preview";            
             // The step timer keeps ticking inside ShowDialog's loop, so it is stopped first and no
             // step runs again; the package and its file are released once the window closes.
-            dispatcherTimer.Stop();
+            stepTimer.Stop();
             window.ShowDialog();
             step++;
             xpsDocument.Close();
@@ -199,17 +199,17 @@ namespace AtasciiView
 
         ~PrintPreview()
         {
-            if (dispatcherTimer != null) if (dispatcherTimer.IsEnabled) dispatcherTimer.Stop();
-            if (dispatcherTimer2 != null) if (dispatcherTimer2.IsEnabled) dispatcherTimer2.Stop();
+            if (stepTimer != null) if (stepTimer.IsEnabled) stepTimer.Stop();
+            if (layoutTimer != null) if (layoutTimer.IsEnabled) layoutTimer.Stop();
         }
         public void Steps()
         {
-            dispatcherTimer = new DispatcherTimer();
-            dispatcherTimer.Tick += nextstep;
+            stepTimer = new DispatcherTimer();
+            stepTimer.Tick += nextstep;
             // One second between steps; each step only moves on when the previous one's result
             // exists.
-            dispatcherTimer.Interval = new TimeSpan(0,0,1);
-            dispatcherTimer.Start();
+            stepTimer.Interval = new TimeSpan(0,0,1);
+            stepTimer.Start();
         }
 
 
