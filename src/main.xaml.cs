@@ -1055,7 +1055,7 @@ namespace AtasciiView {
         /// <summary>
         /// Writes the top child's bytes to a chosen file with line ends rewritten to CR LF (ASCII)
         /// or 0x9B (ATASCII). Does nothing when no child is open or the dialog is cancelled, and
-        /// silently returns if the file cannot be created.
+        /// shows the error if the file cannot be created.
         /// </summary>
         protected void Save(bool IsAtascii) {
             byte[] atascii_linefeed = new byte[] { 0x9b };
@@ -1202,8 +1202,8 @@ namespace AtasciiView {
         }
 
         /// <summary>
-        /// Cancel leaves everything unchanged. The folder path is saved to the defaults even when
-        /// loading fails, since LoadCustom clears only the field here.
+        /// Cancel leaves everything unchanged. A folder that fails to load clears the saved folder
+        /// path, since LoadCustom clears the field before it is copied to the defaults.
         /// </summary>
         private void ChooseCustom_Click(object sender, RoutedEventArgs e) {
             System.Windows.Forms.FolderBrowserDialog folder = new System.Windows.Forms.FolderBrowserDialog();
